@@ -209,7 +209,7 @@ namespace SmartClient
                 #endregion
                 // The file is looked up under the "config" folder of the startup path, so an
                 // absolute path in IceCfgFile is not honoured.
-                iceFile = Application.StartupPath + "\\config\\" + iceFile;
+                iceFile = System.IO.Path.Combine(Application.StartupPath, "config", iceFile);
                 #region Refresh IceConfigModel
 
                 // If the chosen config file is missing, an error is shown and Main returns without
@@ -259,8 +259,8 @@ namespace SmartClient
             return true;
         }
 
-        private static string defaulServiceConfig = @"Config\ServiceConfig.xml";
-        private static string defaultMenuConfig = @"Config\MenuConfig.xml";
+        private static string defaulServiceConfig = System.IO.Path.Combine("Config", "ServiceConfig.xml");
+        private static string defaultMenuConfig = System.IO.Path.Combine("Config", "MenuConfig.xml");
         /// <summary>
         /// 初始化配置
         /// </summary>
@@ -599,7 +599,7 @@ namespace SmartClient
                 {
                     string folderName = folder.Name;
 
-                    string folderPath = string.Format("{0}\\{1}", strPath, folder.Name);
+                    string folderPath = System.IO.Path.Combine(strPath, folder.Name);
 
                     // Each subfolder is copied with overwrite turned on and then deleted. Loose
                     // files directly inside the source folder are not copied and are never deleted

@@ -235,7 +235,7 @@ namespace SmartClient.Commands
             HelpProvider helpProvider = new HelpProvider();
             try
             {
-                helpProvider.HelpNamespace = Application.StartupPath + "\\Help\\SmartClientHelp.chm";
+                helpProvider.HelpNamespace = Path.Combine(Application.StartupPath, "Help", "SmartClientHelp.chm");
                 Help.ShowHelp(XtraTabbedMdiWorkspace.ActivatedTabbedMdiWorkspace.ParentMdiForm, helpProvider.HelpNamespace, HelpNavigator.TableOfContents);
             }
             catch { }

@@ -25,8 +25,8 @@ namespace SmartClient.CumstomCABServices {
             // The path is relative to the working directory. File entries come first and plugin
             // entries are appended, so when both map the same interface the file entry wins in
             // Create.
-            if (System.IO.File.Exists(@"Config\ViewConfig.xml"))
-                _viewConfigList = ShellUtility.ShellUtility.Deserialize<List<ViewConfig>>(@"Config\ViewConfig.xml");
+            if (System.IO.File.Exists(System.IO.Path.Combine("Config", "ViewConfig.xml")))
+                _viewConfigList = ShellUtility.ShellUtility.Deserialize<List<ViewConfig>>(System.IO.Path.Combine("Config", "ViewConfig.xml"));
             // A missing file, or one that deserializes to null, leaves an empty list, so plugins
             // alone can supply mappings.
             if (_viewConfigList == null)

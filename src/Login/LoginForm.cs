@@ -129,7 +129,7 @@ namespace SmartClient.Login
         {
             try
             {
-                string configPath = System.Windows.Forms.Application.StartupPath + "\\Config\\CAConfig.xml";
+                string configPath = Path.Combine(System.Windows.Forms.Application.StartupPath, "Config", "CAConfig.xml");
                 if (File.Exists(configPath))
                 {
                     var caConfig = ShellUtility.ShellUtility.Deserialize<List<KeyValueItem>>(configPath);
@@ -208,7 +208,7 @@ namespace SmartClient.Login
                       }
                       InternalLogService.Log.DebugTracker("登录窗体", "开始，写发布时间", "");
 
-                      string upConfigPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\BaseLib\\UpdateConfig.xml";
+                      string upConfigPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "BaseLib", "UpdateConfig.xml");
                       RenleRix.TYYW.AppUpdater.configuration upconfig = SerializerCreator.CreateSerializer(SerializeType.XmlSerialize).DeserializeObject<RenleRix.TYYW.AppUpdater.configuration>(upConfigPath);
                       if (upconfig != null)
                       {
@@ -230,7 +230,7 @@ namespace SmartClient.Login
                 try
                 {
                     //检查是否成功了
-                    string upConfigPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\BaseLib\\UpdateConfig.xml";
+                    string upConfigPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "BaseLib", "UpdateConfig.xml");
                     RenleRix.TYYW.AppUpdater.configuration upconfig = SerializerCreator.CreateSerializer(SerializeType.XmlSerialize).DeserializeObject<RenleRix.TYYW.AppUpdater.configuration>(upConfigPath);
                     if (upconfig != null)
                     {
@@ -950,9 +950,9 @@ namespace SmartClient.Login
         /// <returns></returns>
         private byte[] GetDefaultImg(string type)
         {
-            string path = System.Windows.Forms.Application.StartupPath + "\\Images\\fl.png";
+            string path = Path.Combine(System.Windows.Forms.Application.StartupPath, "Images", "fl.png");
             if (type == "2")
-                path= System.Windows.Forms.Application.StartupPath + "\\Images\\gn.png";
+                path= Path.Combine(System.Windows.Forms.Application.StartupPath, "Images", "gn.png");
 
             System.IO.Stream stream = null;
            
@@ -1221,7 +1221,7 @@ namespace SmartClient.Login
                 try
                 {
                     XmlDocument xml = new XmlDocument();
-                    string updateFullName = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\BaseLib\UpdateConfig.xml";
+                    string updateFullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "BaseLib", "UpdateConfig.xml");
                     xml.Load(updateFullName);
                     _version = xml.SelectSingleNode("configuration/_AppVersion").LastChild.Value;
                 }
@@ -1309,6 +1309,7 @@ namespace SmartClient.Login
                     IP = GetIp(),
                     RunInfo = runInfo
                 };
+                LogService.Write(logModel, TraceEventType.Transfer);
             }
             catch { }
         }
@@ -1458,7 +1459,7 @@ namespace SmartClient.Login
         private void LoginForm_FormClosing(object sender, FormClosingEventArgs e)
         {
 
-            if (e.CloseReason == CloseReason.None)
+            if (e.CloseReason == CloseReason.None || DialogResult == DialogResult.OK)
             {
                 if (SplashScreenManager.Default == null
                 || !SplashScreenManager.Default.IsSplashFormVisible)

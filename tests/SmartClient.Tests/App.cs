@@ -1,0 +1,83 @@
+// Test helper: the program as the tests start it, either its start classes in this process or
+// SmartClient.exe as a child process (through BoxCloser) in a fresh copy of the build output.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using RenleRix.Common.ControlLibrary;
+using SmartClient.Login;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SmartClient.Tests
+{
+    public static class App
+    {
+        public static string Bin { get { return AppDomain.CurrentDomain.BaseDirectory; } }
+
+        /// <summary>A copy of the build output (program, stand-ins and their data) in a new folder.</summary>
+        public static string FreshCopy()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "smartclient-" + Guid.NewGuid().ToString("N"), "bin");
+            foreach (string file in Directory.GetFiles(Bin, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(dir, file.Substring(Bin.Length).TrimStart('/'));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return dir;
+        }
+
+        public class Run
+        {
+            public int ExitCode;
+            public List<string> Boxes = new List<string>();
+            public string Output;
+        }
+
+        /// <summary>Runs SmartClient.exe in dir with the arguments; its message boxes get the answers.</summary>
+        public static Run Start(string dir, string answers, params string[] args)
+        {
+            var psi = new ProcessStartInfo("mono", "BoxCloser.exe SmartClient.exe " + string.Join(" ", args))
+            {
+                WorkingDirectory = dir,
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            psi.EnvironmentVariables["BOX_ANSWERS"] = answers;
+            using (Process p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEndAsync().Result;
+                if (!p.WaitForExit(90000))
+                {
+                    p.Kill();
+                    throw new TimeoutException("SmartClient did not end: " + output);
+                }
+                return new Run
+                {
+                    ExitCode = p.ExitCode,
+                    Output = output,
+                    Boxes = output.Split('\n').Where(l => l.StartsWith("BOX: ")).Select(l => l.Substring(5).Trim()).ToList()
+                };
+            }
+        }
+
+        public static string Base64(string json)
+        {
+            return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json));
+        }
+
+        /// <summary>Fills the login form and presses OK.</summary>
+        public static void Login(LoginForm form, string unit, string user, string password)
+        {
+            if (unit != null)
+                ((ExTreeListComboBoxEdit)form.Controls["cmbBoxTreeList"]).SetDefaultVaulesByID(unit);
+            form.Controls["txtUserName"].Text = user;
+            form.Controls["txtPassword"].Text = password;
+            ((Button)form.Controls["btnOk"]).PerformClick();
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Practices.CompositeUI;
+using OpenShellInterfaces;
+using RenleRix.ICECore.Client;
+using RenleRix.IceClientCore;
+using RenleRix.SppConfig;
+using SCFBaseLib.Services;
+using SmartClient.Backdoor;
+using SmartClient.Commands;
+using SmartClient.CustomCABServices;
+using SmartClient.Login;
+using Xunit;
+
+namespace SmartClient.Tests
+{
+    public class StartTests
+    {
+        /// <summary>The start's own classes as Program_V2 joins them, up to the shell (not yet run).</summary>
+        internal static SmartClientApplication_V2 StartApplication(string json, System.Action<Ui> script)
+        {
+            SharedVariable.Initialization(json);
+            var iceInitData = new Ice.InitializationData { properties = Ice.Util.createProperties() };
+            var app = new SmartClientApplication_V2(Path.Combine(App.Bin, "config", "config.client"), IceContextMode.Client,
+                iceInitData, PluginLoader.LoadPlugin(new[] { App.Bin }));
+            using (var ui = new Ui())
+            {
+                script(ui);
+                app.Start();
+            }
+            return app;
+        }
+
+        [Fact]
+        public void A_login_gives_the_root_work_item_its_services_and_the_shell_its_commands()
+        {
+            InternalAppContext.userInfo = null;
+            SmartClientApplication_V2 app = StartApplication("{}", ui => ui.Do<LoginForm>(f => App.Login(f, "100100", "zhangsan", "123456")));
+            try
+            {
+                WorkItem root = InternalAppContext.RootWorkItem;
+                Assert.Same(app.RootWorkItem, root);
+                Assert.Equal("zhangsan", InternalAppContext.userInfo.LoginID);
+                Assert.NotNull(root.Services.Get<ICommunicationService>());
+                Assert.NotNull(root.Services.Get<IViewLocateService>());
+                Assert.IsType<LoginService>(root.Services.Get<OpenShellInterfaces.IAuthenticationService>());
+                Assert.IsType<ChangeFontService>(root.Services.Get<IChangeFontService>());
+                Assert.IsType<CustomAuthenticationService>(root.Services.Get<Microsoft.Practices.CompositeUI.Services.IAuthenticationService>());
+                Assert.True(ShellCommands.isInitCompletely);
+                Assert.True(app.Shell.IsMdiContainer);
+                var items = app.Shell.MainMenu.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Select(i => i.Name);
+                Assert.Equal(new[] { "About", "ChangeFont", "Close", "CloseAll", "Exit", "Helper", "Restart" }, items.OrderBy(n => n));
+            }
+            finally
+            {
+                ShellCommands.executeExitCommand = true;
+                app.Shell.Dispose();
+                ShellCommands.executeExitCommand = false;
+            }
+        }
+
+        [Fact]
+        public void Without_an_argument_the_program_says_so_and_ends_with_minus_one()
+        {
+            App.Run run = App.Start(App.FreshCopy(), "OK");
+
+            Assert.Equal(-1 & 0xFF, run.ExitCode & 0xFF); // the exit code is a byte on Unix
+            Assert.Equal(new[] { "Eva不支持无参调用!" }, run.Boxes);
+        }
+
+        [Fact]
+        public void Without_config_client_the_program_says_so_and_ends()
+        {
+            string dir = App.FreshCopy();
+            File.Delete(Path.Combine(dir, "config", "config.client"));
+
+            App.Run run = App.Start(dir, "OK", App.Base64("{}"));
+
+            Assert.Equal(new[] { "未找到启动配置文件！系统退出" }, run.Boxes);
+            Assert.Equal(0, run.ExitCode);
+        }
+    }
+}

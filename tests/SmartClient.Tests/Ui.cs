@@ -1,0 +1,68 @@
+// Test helper: watches the windows that the code under test opens on this thread. Each message box is
+// answered (next of Answers, else Yes) and its text kept; queued steps run, one per tick, once their
+// form is shown and no message box is open.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace SmartClient.Tests
+{
+    public sealed class Ui : IDisposable
+    {
+        private readonly Timer _timer = new Timer { Interval = 100 };
+        private readonly HashSet<Form> _answered = new HashSet<Form>();
+        private readonly Queue<KeyValuePair<Type, Action<Form>>> _steps = new Queue<KeyValuePair<Type, Action<Form>>>();
+        private bool _inStep;
+
+        public Ui()
+        {
+            _timer.Tick += Tick;
+            _timer.Start();
+        }
+
+        public Queue<DialogResult> Answers { get; } = new Queue<DialogResult>();
+        public List<string> Boxes { get; } = new List<string>();
+        public event Action<string> BoxShown;
+
+        /// <summary>Runs step on the first shown form of type T (after the steps queued before it).</summary>
+        public Ui Do<T>(Action<T> step) where T : Form
+        {
+            _steps.Enqueue(new KeyValuePair<Type, Action<Form>>(typeof(T), f => step((T)f)));
+            return this;
+        }
+
+        public int PendingSteps { get { return _steps.Count; } }
+
+        private static bool IsMessageBox(Form f) { return f.GetType().FullName.Contains("MessageBox"); }
+
+        private void Tick(object sender, EventArgs e)
+        {
+            List<Form> forms = Application.OpenForms.Cast<Form>().Where(f => f.Visible && !f.IsDisposed).ToList();
+            foreach (Form box in forms.Where(IsMessageBox))
+            {
+                if (!_answered.Add(box)) continue;
+                string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) ?? box.Text;
+                Boxes.Add(text);
+                BoxShown?.Invoke(text);
+                box.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Yes;
+                return;
+            }
+            if (_inStep || _steps.Count == 0 || forms.Any(f => IsMessageBox(f) && !f.IsDisposed && f.Visible)) return;
+            var next = _steps.Peek();
+            Form target = forms.LastOrDefault(f => next.Key.IsInstanceOfType(f));
+            if (target == null) return;
+            _steps.Dequeue();
+            _inStep = true;
+            try { next.Value(target); }
+            finally { _inStep = false; }
+        }
+
+        public void Dispose()
+        {
+            _timer.Stop();
+            _timer.Dispose();
+        }
+    }
+}
