@@ -1459,7 +1459,7 @@ namespace SmartClient.Login
         private void LoginForm_FormClosing(object sender, FormClosingEventArgs e)
         {
 
-            if (e.CloseReason == CloseReason.None || DialogResult == DialogResult.OK)
+            if (e.CloseReason == CloseReason.None)
             {
                 if (SplashScreenManager.Default == null
                 || !SplashScreenManager.Default.IsSplashFormVisible)

@@ -6,8 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using RenleRix.Common.ControlLibrary;
-using SmartClient.Login;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -70,14 +68,5 @@ namespace SmartClient.Tests
             return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json));
         }
 
-        /// <summary>Fills the login form and presses OK.</summary>
-        public static void Login(LoginForm form, string unit, string user, string password)
-        {
-            if (unit != null)
-                ((ExTreeListComboBoxEdit)form.Controls["cmbBoxTreeList"]).SetDefaultVaulesByID(unit);
-            form.Controls["txtUserName"].Text = user;
-            form.Controls["txtPassword"].Text = password;
-            ((Button)form.Controls["btnOk"]).PerformClick();
-        }
     }
 }

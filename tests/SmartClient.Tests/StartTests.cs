@@ -36,7 +36,7 @@ namespace SmartClient.Tests
         public void A_login_gives_the_root_work_item_its_services_and_the_shell_its_commands()
         {
             InternalAppContext.userInfo = null;
-            SmartClientApplication_V2 app = StartApplication("{}", ui => ui.Do<LoginForm>(f => App.Login(f, "100100", "zhangsan", "123456")));
+            SmartClientApplication_V2 app = StartApplication("{}", ui => ui.Do<LoginForm>(f => Ui.Login(f, "100100", "zhangsan", "123456")));
             try
             {
                 WorkItem root = InternalAppContext.RootWorkItem;
@@ -47,6 +47,7 @@ namespace SmartClient.Tests
                 Assert.IsType<LoginService>(root.Services.Get<OpenShellInterfaces.IAuthenticationService>());
                 Assert.IsType<ChangeFontService>(root.Services.Get<IChangeFontService>());
                 Assert.IsType<CustomAuthenticationService>(root.Services.Get<Microsoft.Practices.CompositeUI.Services.IAuthenticationService>());
+                Assert.Equal(12f, DevExpress.Utils.AppearanceObject.DefaultFont.Size); // the font in the user's settings (PZXX)
                 Assert.True(ShellCommands.isInitCompletely);
                 Assert.True(app.Shell.IsMdiContainer);
                 var items = app.Shell.MainMenu.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Select(i => i.Name);

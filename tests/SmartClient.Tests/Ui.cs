@@ -1,6 +1,7 @@
 // Test helper: watches the windows that the code under test opens on this thread. Each message box is
 // answered (next of Answers, else Yes) and its text kept; queued steps run, one per tick, once their
 // form is shown and no message box is open.
+// Also linked into BoxCloser, which drives SmartClient.exe's login window in a child process.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,11 @@ namespace SmartClient.Tests
         private readonly Timer _timer = new Timer { Interval = 100 };
         private readonly HashSet<Form> _answered = new HashSet<Form>();
         private readonly Queue<KeyValuePair<Type, Action<Form>>> _steps = new Queue<KeyValuePair<Type, Action<Form>>>();
+        private readonly System.Diagnostics.Stopwatch _watch = System.Diagnostics.Stopwatch.StartNew();
         private bool _inStep;
+
+        /// <summary>Past this the watched windows are closed, so that a stuck test fails instead of hanging.</summary>
+        public static readonly TimeSpan Limit = TimeSpan.FromSeconds(40);
 
         public Ui()
         {
@@ -40,6 +45,11 @@ namespace SmartClient.Tests
         private void Tick(object sender, EventArgs e)
         {
             List<Form> forms = Application.OpenForms.Cast<Form>().Where(f => f.Visible && !f.IsDisposed).ToList();
+            if (_watch.Elapsed > Limit)
+            {
+                forms.ForEach(f => f.DialogResult = DialogResult.Abort);
+                return;
+            }
             foreach (Form box in forms.Where(IsMessageBox))
             {
                 if (!_answered.Add(box)) continue;
@@ -55,8 +65,22 @@ namespace SmartClient.Tests
             if (target == null) return;
             _steps.Dequeue();
             _inStep = true;
-            try { next.Value(target); }
-            finally { _inStep = false; }
+            // Run outside the tick, so that the timer goes on ticking while the step shows a message box.
+            target.BeginInvoke(new Action(() =>
+            {
+                try { next.Value(target); }
+                finally { _inStep = false; }
+            }));
+        }
+
+        /// <summary>Fills the login form (a null unit leaves the box as it is) and presses OK.</summary>
+        public static void Login(global::SmartClient.Login.LoginForm form, string unit, string user, string password)
+        {
+            if (unit != null)
+                ((RenleRix.Common.ControlLibrary.ExTreeListComboBoxEdit)form.Controls["cmbBoxTreeList"]).SetDefaultVaulesByID(unit);
+            form.Controls["txtUserName"].Text = user;
+            form.Controls["txtPassword"].Text = password;
+            ((Button)form.Controls["btnOk"]).PerformClick();
         }
 
         public void Dispose()
