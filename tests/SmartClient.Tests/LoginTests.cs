@@ -36,7 +36,7 @@ namespace SmartClient.Tests
         }
 
         /// <summary>The login as the program runs it, the script driving the login window.</summary>
-        private static BaseUserInfo LogIn(Ui ui, params string[] args)
+        internal static BaseUserInfo LogIn(Ui ui, params string[] args)
         {
             var service = new LoginService(Communication(), args);
             BaseUserInfo user = null;
@@ -45,7 +45,7 @@ namespace SmartClient.Tests
             return user;
         }
 
-        private static string LastServerLog()
+        internal static string LastServerLog()
         {
             return File.ReadLines(Path.Combine(App.Bin, "StubData", "ServerLog.txt")).Last();
         }

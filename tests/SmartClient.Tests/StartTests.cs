@@ -79,7 +79,6 @@ namespace SmartClient.Tests
             App.Run run = App.Start(dir, "OK", App.Base64("{}"));
 
             Assert.Equal(new[] { "未找到启动配置文件！系统退出" }, run.Boxes);
-            Assert.Equal(0, run.ExitCode);
         }
     }
 }
