@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -46,20 +47,26 @@ namespace SmartClient.Tests
                 RedirectStandardOutput = true
             };
             psi.EnvironmentVariables["BOX_ANSWERS"] = answers;
-            using (Process p = Process.Start(psi))
+            var output = new System.Text.StringBuilder();
+            using (Process p = new Process { StartInfo = psi })
             {
-                string output = p.StandardOutput.ReadToEndAsync().Result;
+                // Lines are read as they come: a copy that the program restarts keeps the pipe open.
+                p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                p.Start();
+                p.BeginOutputReadLine();
                 if (!p.WaitForExit(90000))
                 {
                     p.Kill();
                     throw new TimeoutException("SmartClient did not end: " + output);
                 }
-                return new Run
-                {
-                    ExitCode = p.ExitCode,
-                    Output = output,
-                    Boxes = output.Split('\n').Where(l => l.StartsWith("BOX: ")).Select(l => l.Substring(5).Trim()).ToList()
-                };
+                Thread.Sleep(200);
+                lock (output)
+                    return new Run
+                    {
+                        ExitCode = p.ExitCode,
+                        Output = output.ToString(),
+                        Boxes = output.ToString().Split('\n').Where(l => l.StartsWith("BOX: ")).Select(l => l.Substring(5).Trim()).ToList()
+                    };
             }
         }
 

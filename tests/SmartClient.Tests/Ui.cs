@@ -14,9 +14,10 @@ namespace SmartClient.Tests
     {
         private readonly Timer _timer = new Timer { Interval = 100 };
         private readonly HashSet<Form> _answered = new HashSet<Form>();
-        private readonly Queue<KeyValuePair<Type, Action<Form>>> _steps = new Queue<KeyValuePair<Type, Action<Form>>>();
+        private readonly Queue<KeyValuePair<Func<Form, bool>, Action<Form>>> _steps = new Queue<KeyValuePair<Func<Form, bool>, Action<Form>>>();
         private readonly System.Diagnostics.Stopwatch _watch = System.Diagnostics.Stopwatch.StartNew();
         private bool _inStep;
+        private readonly List<Exception> _stepErrors = new List<Exception>();
 
         /// <summary>Past this the watched windows are closed, so that a stuck test fails instead of hanging.</summary>
         public static readonly TimeSpan Limit = TimeSpan.FromSeconds(40);
@@ -34,7 +35,15 @@ namespace SmartClient.Tests
         /// <summary>Runs step on the first shown form of type T (after the steps queued before it).</summary>
         public Ui Do<T>(Action<T> step) where T : Form
         {
-            _steps.Enqueue(new KeyValuePair<Type, Action<Form>>(typeof(T), f => step((T)f)));
+            _steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f is T, f => step((T)f)));
+            return this;
+        }
+
+        /// <summary>Runs step on the first shown form whose type name ends with typeName (a dialog of the
+        /// framework, whose type is not public).</summary>
+        public Ui Do(string typeName, Action<Form> step)
+        {
+            _steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f.GetType().Name.EndsWith(typeName), step));
             return this;
         }
 
@@ -61,7 +70,7 @@ namespace SmartClient.Tests
             }
             if (_inStep || _steps.Count == 0 || forms.Any(f => IsMessageBox(f) && !f.IsDisposed && f.Visible)) return;
             var next = _steps.Peek();
-            Form target = forms.LastOrDefault(f => next.Key.IsInstanceOfType(f));
+            Form target = forms.LastOrDefault(next.Key);
             if (target == null) return;
             _steps.Dequeue();
             _inStep = true;
@@ -69,6 +78,7 @@ namespace SmartClient.Tests
             target.BeginInvoke(new Action(() =>
             {
                 try { next.Value(target); }
+                catch (Exception ex) { _stepErrors.Add(ex); }
                 finally { _inStep = false; }
             }));
         }
@@ -83,10 +93,24 @@ namespace SmartClient.Tests
             ((Button)form.Controls["btnOk"]).PerformClick();
         }
 
+        /// <summary>Clicks the shell menu's item of that name (the command it invokes).</summary>
+        public static void Click(Form shell, string item)
+        {
+            shell.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.Cast<ToolStripItem>())
+                .Single(i => i.Name == item).PerformClick();
+        }
+
+        public static IEnumerable<Control> AllControls(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+        }
+
         public void Dispose()
         {
             _timer.Stop();
             _timer.Dispose();
+            if (_stepErrors.Count > 0)
+                throw new AggregateException("A step failed", _stepErrors);
         }
     }
 }
