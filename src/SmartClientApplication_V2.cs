@@ -66,12 +66,13 @@ namespace SmartClient
             InternalAppContext.shellFormDict[Screen.PrimaryScreen] = Shell;
             RootWorkItem.Items.AddNew<ShellCommands>("ShellCommands");
 
-            if (InternalAppContext.serviceConfig != null)
-                LoadBackgroundService.StartAll(InternalAppContext.serviceConfig.BackgroundServiceList);
             ShellCommands.isInitCompletely = true;
 
+            // A portal launch opens its document or case and ends there, so it starts no background service.
             if (!string.IsNullOrEmpty(SharedVariable.Get(SharedVarKeys.GH)))
                 new MyTaskViewer(RootWorkItem).Show();
+            if (InternalAppContext.serviceConfig != null)
+                LoadBackgroundService.StartAll(InternalAppContext.serviceConfig.BackgroundServiceList);
 
             DevExpress.XtraSplashScreen.SplashScreenManager.CloseForm(false);
         }

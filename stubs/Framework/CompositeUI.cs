@@ -284,6 +284,8 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
         /// <summary>Calls every subscriber; their failures come back together in one EventTopicException.</summary>
         public void Fire(object sender, EventArgs e, WorkItem workItem, PublicationScope scope)
         {
+            SCFBaseLib.Services.InternalLogService.Log.Debug(string.Format("EventTopic {0} fired by {1} with {2} to {3} subscriber(s)",
+                Name, sender, Newtonsoft.Json.JsonConvert.SerializeObject(e), _subscribers.Count));
             var errors = new List<Exception>();
             foreach (var s in _subscribers.ToList())
             {

@@ -2,7 +2,8 @@
 // box it shows with the next of BOX_ANSWERS (comma separated, default Yes) and printing "BOX: <text>";
 // each "unit|user|password" of LOGIN_TRIES (separated by ';') is typed into the login window in turn;
 // then each shell menu item named in MENU_CLICKS (comma separated) is clicked, and SHELL_THROW
-// ("ui" or "thread", ":", an exception type's full name) raises that exception on that thread.
+// ("ui" or "thread", ":", an exception type's full name) raises that exception on that thread. The
+// window titled FORM_TITLE is printed as "FORM: <title>|<text of its text boxes>" and closed.
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -26,6 +27,13 @@ namespace BoxCloser
             string raise = Environment.GetEnvironmentVariable("SHELL_THROW");
             if (!string.IsNullOrEmpty(raise))
                 ui.Do<SmartClient.Forms.ShellForm>(f => Raise(raise.Split(':')[0], raise.Split(':')[1]));
+            string title = Environment.GetEnvironmentVariable("FORM_TITLE");
+            if (!string.IsNullOrEmpty(title))
+                ui.Do(f => f.Text == title, f =>
+                {
+                    Console.WriteLine("FORM: " + title + "|" + string.Join("|", SmartClient.Tests.Ui.AllControls(f).OfType<TextBox>().Select(t => t.Text)));
+                    f.Close();
+                });
             ui.BoxShown += text => Console.WriteLine("BOX: " + text.Replace("\r", "").Replace("\n", " "));
             return AppDomain.CurrentDomain.ExecuteAssembly(args[0], args.Skip(1).ToArray());
         }

@@ -23,7 +23,10 @@ namespace SmartClient.Tests
             string dir = Path.Combine(Path.GetTempPath(), "smartclient-" + Guid.NewGuid().ToString("N"), "bin");
             foreach (string file in Directory.GetFiles(Bin, "*", SearchOption.AllDirectories))
             {
-                string target = Path.Combine(dir, file.Substring(Bin.Length).TrimStart('/'));
+                string relative = file.Substring(Bin.Length).TrimStart('/');
+                if (relative.StartsWith("Logs/") || relative.StartsWith("Custom/"))
+                    continue; // what the tests in this process left
+                string target = Path.Combine(dir, relative);
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }

@@ -135,7 +135,7 @@ namespace SmartClient.Tests
         public void ChangeFont_keeps_and_applies_the_chosen_font()
         {
             BaseUserConfig.Instance.Font = null;
-            Execute("ChangeFont", ui => ui.Do("DialogForm", f =>
+            Execute("ChangeFont", ui => ui.Do(f => f.GetType().Name.EndsWith("DialogForm"), f =>
                 ((Button)Ui.AllControls(f).Single(c => c is Button && c.Text == "OK")).PerformClick()));
 
             Assert.NotNull(BaseUserConfig.Instance.Font);

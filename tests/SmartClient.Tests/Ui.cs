@@ -39,11 +39,11 @@ namespace SmartClient.Tests
             return this;
         }
 
-        /// <summary>Runs step on the first shown form whose type name ends with typeName (a dialog of the
-        /// framework, whose type is not public).</summary>
-        public Ui Do(string typeName, Action<Form> step)
+        /// <summary>Runs step on the first shown form that fits (such as a dialog of the framework, whose
+        /// type is not public).</summary>
+        public Ui Do(Func<Form, bool> when, Action<Form> step)
         {
-            _steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(f => f.GetType().Name.EndsWith(typeName), step));
+            _steps.Enqueue(new KeyValuePair<Func<Form, bool>, Action<Form>>(when, step));
             return this;
         }
 
