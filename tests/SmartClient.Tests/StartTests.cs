@@ -36,6 +36,7 @@ namespace SmartClient.Tests
         public void A_login_gives_the_root_work_item_its_services_and_the_shell_its_commands()
         {
             InternalAppContext.userInfo = null;
+            File.Delete(LoginTests.LastUserFile);
             SmartClientApplication_V2 app = StartApplication("{}", ui => ui.Do<LoginForm>(f => Ui.Login(f, "100100", "zhangsan", "123456")));
             try
             {
