@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using System.Windows.Forms;
 using BaseCommonElements;
 using RenleRix.ICECore.Client;
@@ -22,15 +20,17 @@ namespace SmartClient.Login
         }
 
         /// <summary>
-        /// The login through the service registered in the root WorkItem, with the program's arguments.
+        /// The login through the service registered in the root WorkItem.
         /// </summary>
         public static void GetUserInfo(out BaseUserInfo userInfo, out BaseUserConfig userConfig)
         {
-            ICommunicationService communicationService = InternalAppContext.RootWorkItem.Services.Get<ICommunicationService>();
-            Login(communicationService, Environment.GetCommandLineArgs().Skip(1).ToArray(), out userInfo, out userConfig);
+            LoginService service = (LoginService)InternalAppContext.RootWorkItem.Services.Get<OpenShellInterfaces.IAuthenticationService>(true);
+            userInfo = null;
+            service.Authenticate(ref userInfo);
+            userConfig = service.userConfig;
         }
 
-        private static void Login(ICommunicationService communicationService, string[] args, out BaseUserInfo userInfo, out BaseUserConfig userConfig)
+        public void Authenticate(ref BaseUserInfo userInfo)
         {
             userInfo = null;
             userConfig = null;
@@ -43,11 +43,6 @@ namespace SmartClient.Login
                 userConfig = loginForm.UserConfigInfo ?? LoginForm.GetUserConfig(userInfo, out errMsg);
                 loginForm.OperateLog(userInfo.UnitID, userInfo.UserID, string.Format("{0}登录系统;", userInfo.UserName));
             }
-        }
-
-        public void Authenticate(ref BaseUserInfo userInfo)
-        {
-            Login(communicationService, args, out userInfo, out userConfig);
         }
 
         public BaseUserConfig GetUserConfig(BaseUserInfo userInfo, out string remark)

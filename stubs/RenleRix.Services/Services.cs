@@ -61,15 +61,15 @@ namespace RenleRix.RightManage.ICInterface
             return a == null ? null : a.ToObject<SupperAdmin>();
         }
 
-        private JToken Token(string token, string dwbm)
+        private static JToken Token(JObject data, string token, string dwbm)
         {
-            return Data["Tokens"].FirstOrDefault(p => !string.IsNullOrEmpty(token) && (string)p["Token"] == token && (string)p["DWBM"] == dwbm);
+            return data["Tokens"].FirstOrDefault(p => !string.IsNullOrEmpty(token) && (string)p["Token"] == token && (string)p["DWBM"] == dwbm);
         }
 
         /// <summary>True when the token was issued for the unit and allows the function.</summary>
         public bool CheckQX(string token, string className, string functionName, string dwbm, ref string message)
         {
-            JToken t = Token(token, dwbm);
+            JToken t = Token(Data, token, dwbm);
             if (t == null)
             {
                 message = "令牌无效或已过期";
@@ -87,10 +87,11 @@ namespace RenleRix.RightManage.ICInterface
         public string GetUserWD(string token, string dwbm, string dlbm, out string accessSecret)
         {
             accessSecret = "";
-            JToken t = Token(token, dwbm);
+            JObject data = Data;
+            JToken t = Token(data, token, dwbm);
             if (t == null || !string.Equals((string)t["DLBM"], dlbm, StringComparison.OrdinalIgnoreCase)) return "";
-            MemberCode m = Find(Data, p => (string)p["DWBM"] == dwbm && (string)p["DLBM"] == (string)t["DLBM"]);
-            return m == null ? "" : m.KL;
+            JToken m = data["Members"].FirstOrDefault(p => (string)p["DWBM"] == dwbm && (string)p["DLBM"] == (string)t["DLBM"]);
+            return m == null ? "" : (string)m["KL"];
         }
 
         public List<string> GetFuncRightByFuncId(string dwbm, string gh, string funcId, out string errMsg)
