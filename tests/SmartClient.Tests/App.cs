@@ -43,7 +43,14 @@ namespace SmartClient.Tests
         /// <summary>Runs SmartClient.exe in dir with the arguments; its message boxes get the answers.</summary>
         public static Run Start(string dir, string answers, params string[] args)
         {
-            var psi = new ProcessStartInfo("mono", "BoxCloser.exe SmartClient.exe " + string.Join(" ", args))
+            return StartFrom("BoxCloser.exe", dir, answers, args);
+        }
+
+        /// <summary>As Start, with BoxCloser started from the file closer in dir (Mono names a process
+        /// after the file that its main assembly was started from).</summary>
+        public static Run StartFrom(string closer, string dir, string answers, params string[] args)
+        {
+            var psi = new ProcessStartInfo("mono", closer + " SmartClient.exe " + string.Join(" ", args))
             {
                 WorkingDirectory = dir,
                 UseShellExecute = false,

@@ -72,6 +72,37 @@ namespace SmartClient.Tests
         }
 
         [Fact]
+        public void A_second_copy_from_a_link_beside_a_running_copy_is_refused()
+        {
+            string dir = App.FreshCopy();
+            // Mono names another process after its runtime binary and its own process after the file its
+            // main assembly came from: the running copy runs on a copy of the runtime named SmartClient, the
+            // second is BoxCloser started from a file named SmartClient, so both count as SmartClient.
+            string runtime = Path.Combine(dir, "runtime", "SmartClient");
+            Directory.CreateDirectory(Path.GetDirectoryName(runtime));
+            File.Copy(System.Environment.GetEnvironmentVariable("PATH").Split(':').Select(p => Path.Combine(p, "mono")).First(File.Exists), runtime);
+            File.Copy(Path.Combine(dir, "BoxCloser.exe"), Path.Combine(dir, "SmartClient"));
+            var start = new System.Diagnostics.ProcessStartInfo(runtime, "SmartClient.exe " + App.Base64("{}")) { WorkingDirectory = dir, UseShellExecute = false };
+            using (var running = System.Diagnostics.Process.Start(start))
+            {
+                System.Environment.SetEnvironmentVariable("FORM_TITLE", "登录");
+                try
+                {
+                    App.Run run = App.StartFrom("SmartClient", dir, "OK", "smartclient://-token:T-AUTO-0001#-dwbm:100100#-uid:zhangsan#-type:01");
+
+                    Assert.Equal(new[] { "统一软件正在运行中！必须退出登录后，才能再次打开。" }, run.Boxes);
+                    Assert.DoesNotContain("FORM: 登录", run.Output);
+                    Assert.False(running.HasExited);
+                }
+                finally
+                {
+                    System.Environment.SetEnvironmentVariable("FORM_TITLE", null);
+                    running.Kill();
+                }
+            }
+        }
+
+        [Fact]
         public void Without_config_client_the_program_says_so_and_ends()
         {
             string dir = App.FreshCopy();
