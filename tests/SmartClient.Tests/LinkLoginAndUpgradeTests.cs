@@ -9,7 +9,7 @@ namespace SmartClient.Tests
 {
     public class LinkLoginAndUpgradeTests : IDisposable
     {
-        private const string Link = "smartclient://-token:{0}#-dwbm:100100#-uid:zhangsan#-type:{1}";
+        internal const string Link = "smartclient://-token:{0}#-dwbm:100100#-uid:zhangsan#-type:{1}";
         private static readonly string ServerUpdateConfig = Path.Combine(App.Bin, "StubData", "Configuration", "Client", "UpdateConfig.xml");
         private static readonly string LocalUpdateConfig = Path.Combine(App.Bin, "BaseLib", "UpdateConfig.xml");
         private static readonly string UpdaterCalls = Path.Combine(Application.StartupPath, "UpdaterCalls.txt");

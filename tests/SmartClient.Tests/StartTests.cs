@@ -88,7 +88,7 @@ namespace SmartClient.Tests
                 System.Environment.SetEnvironmentVariable("FORM_TITLE", "登录");
                 try
                 {
-                    App.Run run = App.StartFrom("SmartClient", dir, "OK", "smartclient://-token:T-AUTO-0001#-dwbm:100100#-uid:zhangsan#-type:01");
+                    App.Run run = App.StartFrom("SmartClient", dir, "OK", string.Format(LinkLoginAndUpgradeTests.Link, "T-AUTO-0001", "01"));
 
                     Assert.Equal(new[] { "统一软件正在运行中！必须退出登录后，才能再次打开。" }, run.Boxes);
                     Assert.DoesNotContain("FORM: 登录", run.Output);
