@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web;
 
 namespace SmartClient
@@ -31,15 +32,15 @@ namespace SmartClient
                     string[] strArr = str.Split('#');
                     foreach(string s in strArr)
                     {
-                        // Keys are matched case-insensitively but removed case-sensitively, so an
-                        // upper-case key such as "-TOKEN:" stays in the stored value.
-                        if (s.ToLower().Contains("-token:")) args_model.Token = s.Replace("-token:", "").Trim();
-                        if (s.ToLower().Contains("-dwbm:")) args_model.LoginUnit = s.Replace("-dwbm:", "").Trim();
-                        if (s.ToLower().Contains("-uid:")) args_model.LoginId = s.Replace("-uid:", "").Trim();
+                        // Keys are matched and removed case-insensitively, so an upper-case key such
+                        // as "-TOKEN:" does not stay in the stored value.
+                        if (s.ToLower().Contains("-token:")) args_model.Token = Regex.Replace(s, "-token:", "", RegexOptions.IgnoreCase).Trim();
+                        if (s.ToLower().Contains("-dwbm:")) args_model.LoginUnit = Regex.Replace(s, "-dwbm:", "", RegexOptions.IgnoreCase).Trim();
+                        if (s.ToLower().Contains("-uid:")) args_model.LoginId = Regex.Replace(s, "-uid:", "", RegexOptions.IgnoreCase).Trim();
                         // The password is the only value not trimmed, so its leading and trailing
                         // spaces are kept.
-                        if (s.ToLower().Contains("-pwd:")) args_model.PassWord = s.Replace("-pwd:", "");
-                        if (s.ToLower().Contains("-type:")) args_model.LoginType = s.Replace("-type:", "").Trim();
+                        if (s.ToLower().Contains("-pwd:")) args_model.PassWord = Regex.Replace(s, "-pwd:", "", RegexOptions.IgnoreCase);
+                        if (s.ToLower().Contains("-type:")) args_model.LoginType = Regex.Replace(s, "-type:", "", RegexOptions.IgnoreCase).Trim();
                         // The parameter is lower-cased as a whole, so its value loses its case,
                         // unlike the other fields.
                         if (s.ToLower().Contains("-param:")) args_model.Parameter = s.ToLower().Replace("-param:", "").Trim();

@@ -148,13 +148,16 @@ namespace SmartClient
                 }
                 else
                     _tmp.Add(tt);
-                // Checked by the requested reference name; the table is keyed by the loaded
-                // FullName, so a redirected version can be loaded again under a new key.
+                // Checked by the requested reference name; the table holds both the requested and
+                // the loaded FullName, and a redirected version gets a node under its loaded name.
                 if (!_loadedAssemblies.Contains(an.FullName))
                 {
                     try
                     {
                         Assembly ass = Assembly.Load(an);
+                        _loadedAssemblies[an.FullName] = ass;
+                        if (!_tmp.Any(p => p.Name == ass.FullName))
+                            _tmp.Add(new treenode() { Name = ass.FullName, Parent = pnode });
                         _loadedAssemblies[ass.FullName] = ass;
                         loadReferencedAssemblies(ass);
                     }

@@ -94,9 +94,9 @@ namespace SmartClient
             {
                 System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
                 startInfo.FileName = Application.ExecutablePath;
-                // Arguments are rejoined with single spaces and no quoting, so an argument that
-                // itself contains a space reaches the elevated copy split into several.
-                startInfo.Arguments=string.Join(" ", args);
+                // Each argument is quoted, so one that itself contains a space reaches the
+                // elevated copy whole.
+                startInfo.Arguments=string.Join(" ", args.Select(a => "\"" + a + "\""));
                 startInfo.Verb = "runas";
                 try
                 {
@@ -234,10 +234,11 @@ namespace SmartClient
         /// <param name="argsBase64"></param>
         private static void parseArgs(string argsBase64)
         {
-            // The argument must be Base64 of UTF-8 text; a non-Base64 value throws FormatException
-            // here, before the splash or plugins load. If SharedVariable.Initialization rejects
-            // the decoded text the process exits with code 0.
-            byte[] buffer = Convert.FromBase64String(argsBase64);
+            // The argument must be Base64 of UTF-8 text, or a "smartclient:" link, which carries
+            // no launch values ("{}"); another non-Base64 value throws FormatException here,
+            // before the splash or plugins load. If SharedVariable.Initialization rejects the
+            // decoded text the process exits with code 0.
+            byte[] buffer = argsBase64.Contains("smartclient:") ? System.Text.Encoding.UTF8.GetBytes("{}") : Convert.FromBase64String(argsBase64);
             string str = System.Text.Encoding.UTF8.GetString(buffer);
             if (!SharedVariable.Initialization(str)) Environment.Exit(0);
         }
@@ -349,11 +350,11 @@ namespace SmartClient
                 if (Environment.CurrentDirectory != System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location))
                     Environment.CurrentDirectory = System.IO.Path.GetDirectoryName(execFile);
 
-                // The restart passes on the original arguments. Removing the executable path from
-                // the joined command line leaves only the arguments.
+                // The restart passes on the original arguments, each quoted, without argument zero
+                // (the executable path).
                 var args = Environment.GetCommandLineArgs();
                 if (args.Length > 1)
-                    System.Diagnostics.Process.Start(execFile, string.Join(" ", args).Replace(execFile, "").Trim());
+                    System.Diagnostics.Process.Start(execFile, string.Join(" ", args.Skip(1).Select(a => "\"" + a + "\"")));
                 else
                     System.Diagnostics.Process.Start(execFile);
                 RestoreSleep();
@@ -469,7 +470,7 @@ namespace SmartClient
 
                 var args = Environment.GetCommandLineArgs();
                 if (args.Length > 1)
-                    System.Diagnostics.Process.Start(execFile, string.Join(" ", args).Replace(execFile, "").Trim());
+                    System.Diagnostics.Process.Start(execFile, string.Join(" ", args.Skip(1).Select(a => "\"" + a + "\"")));
                 else
                     System.Diagnostics.Process.Start(execFile);
                 RestoreSleep();
@@ -601,9 +602,7 @@ namespace SmartClient
 
                     string folderPath = System.IO.Path.Combine(strPath, folder.Name);
 
-                    // Each subfolder is copied with overwrite turned on and then deleted. Loose
-                    // files directly inside the source folder are not copied and are never deleted
-                    // by this loop.
+                    // Each subfolder is copied with overwrite turned on and then deleted.
                     CopyDirIntoDestDirectory(folderPath, newPath, true);
 
                     if (System.IO.Directory.Exists(folderPath))
@@ -613,6 +612,13 @@ namespace SmartClient
                     }
 
                     strMessage += folderName + "已经移动到目标文件夹\r\n";
+                }
+                // Loose files directly inside the source folder are moved the same way.
+                foreach (var file in di.GetFiles())
+                {
+                    System.IO.Directory.CreateDirectory(newPath);
+                    file.CopyTo(System.IO.Path.Combine(newPath, file.Name), true);
+                    file.Delete();
                 }
             }
             catch (Exception ex)

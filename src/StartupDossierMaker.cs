@@ -15,7 +15,7 @@ namespace SmartClient
 {
     /// <summary>
     /// Launches the installed dossier builder through its registered URL protocol. The builder is
-    /// given the service address in encrypted form.
+    /// given the service address, the case number and the unit in encrypted form.
     /// </summary>
     public class StartupDossierMaker
     {
@@ -131,7 +131,7 @@ namespace SmartClient
 
                         // The builder receives only the hex ciphertext, which needs no quoting on
                         // the command line.
-                        proc_xh.StartInfo.Arguments = Encrypt(json + "@");
+                        proc_xh.StartInfo.Arguments = Encrypt(json + "@" + beianh + "@" + fadian);
 
                         try
                         {

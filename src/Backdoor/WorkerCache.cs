@@ -16,8 +16,9 @@ namespace SmartClient.Backdoor
             get
             {
                 // Returns null for an unknown id instead of throwing.
-                if (_cache.ContainsKey(id))
-                    return _cache[id];
+                MyTaskWorkerBase worker;
+                if (_cache.TryGetValue(id, out worker))
+                    return worker;
                 return null;
             }
         }

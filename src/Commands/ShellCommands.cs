@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using SCFBaseLib.Services;
@@ -106,6 +107,7 @@ namespace SmartClient.Commands
                 {//应用程序不退出
                     InternalLogService.Log.Debug("退出操作被取消！");
                     executeExitCommand = false;
+                    isExit = false;
                     SmartClient.Forms.SplashFormGroup.Instance.Hide();
                 }
                 else
@@ -141,10 +143,10 @@ namespace SmartClient.Commands
             {//初始化没有完成，不允许重启。
                 return;
             }
-            // IsKillProcess is never set back to true, so after one refused restart a later plain
-            // Exit also leaves the process alive.
+            // IsKillProcess is cleared only for this exit, so a later plain Exit kills the process again.
             IsKillProcess = false;
             this.Exit(sender, e);
+            IsKillProcess = true;
             if (isExit)
             {//执行了退出操作
                 InternalLogService.Log.Debug("程序退出！");
@@ -165,8 +167,8 @@ namespace SmartClient.Commands
                 {
                     foreach (var cmdParam in commandParam)
                     {
-                        // For example, with args {exe, "-a", "-b"} the child is started with "-a
-                        // -b", the executable path being stripped from the joined string.
+                        // For example, with args {exe, "-a", "-b"} the child is started with "-a"
+                        // "-b", argument zero (the executable path) being left out.
                         if (cmdParam.Contains("smartclient:"))
                         {
                             hasStarParam = true;
@@ -178,7 +180,7 @@ namespace SmartClient.Commands
                 if (commandParam.Length > 1 && !hasStarParam)
                 {
                     //启动新的客户端
-                    System.Diagnostics.Process.Start(exePath, string.Join(" ", commandParam).Replace(exePath, "").Trim());
+                    System.Diagnostics.Process.Start(exePath, string.Join(" ", commandParam.Skip(1).Select(p => "\"" + p + "\"")));
                 }
                 else
                     System.Diagnostics.Process.Start(exePath);

@@ -54,8 +54,10 @@ namespace SmartClient.CumstomCABServices
         {
             PluginConfig result = new PluginConfig() { Sign = false, Message = "" };
             // Each row is a unit: DWBM is its code, FDWBM its parent's code, and FWDZ its service
-            // as host:port.
+            // as host:port. A unit without a row has no service, as one without FWDZ.
             var drs = urlList.Select(string.Format("DWBM={0}", unitId));
+            if (drs.Length == 0)
+                return null;
             var dr = drs[0];
             var PDWBM = dr["FDWBM"].ToString();
             if (!string.IsNullOrEmpty(dr["FWDZ"].ToString()))

@@ -84,6 +84,7 @@ namespace SmartClient.CustomCABServices
                         UpdateProcess.StartInfo.Arguments = string.Format("{0} {1}{2}", InternalAppContext.userInfo.UnitID, "smartclient", unitUrl);
                         UpdateProcess.Start();
                         UpdateProcess.WaitForExit();
+                        UpdateProcess.Dispose();
                     }
                     RootWorkItem.Services.AddNew<PluginConfigService, IPluginConfigService>();// 添加插件配置服务接口
                 }

@@ -119,11 +119,11 @@ namespace SmartClient.CustomCABServices
             }
             catch (WebException webEx)
             {
-                resultInfo += webEx.ToString();
+                throw;
             }
             catch (Exception ex)
             {
-                resultInfo += ex.ToString();
+                throw;
             }
 
             return resultInfo;
@@ -178,11 +178,11 @@ namespace SmartClient.CustomCABServices
             }
             catch (WebException webEx)
             {
-                resultInfo = webEx.Message;
+                throw;
             }
             catch (Exception ex)
             {
-                resultInfo = ex.Message;
+                throw;
             }
             finally
             {

@@ -381,7 +381,7 @@ namespace SmartClient.Login
         /// <param name="e"></param>
         private void cmbBoxTreeList_Properties_Click(object sender, EventArgs e)
         {
-            if ((source != null) && (source.Count == 1) && source.Any(p => p.NodeID == _lastUser.UnitId))
+            if ((source != null) && (source.Count == 1) && source.Any(p => p.NodeID == _lastUser?.UnitId))
             {
                 cmbBoxTreeList.ClosePopup();
                 InitUnitList(false);
@@ -569,7 +569,7 @@ namespace SmartClient.Login
                         _lastUser = lastUser;
                     if (_lastUser != null)
                         this.txtUserName.Text = _lastUser.LoginID;
-                    if (_lastUser.LoginCount == 0 && !_lastUser.IsOpenDefaultFunc)
+                    if (_lastUser == null || (_lastUser.LoginCount == 0 && !_lastUser.IsOpenDefaultFunc))
                     {
                         ck_defaultFunc.Checked = GetCheckState();
                     }
@@ -901,17 +901,17 @@ namespace SmartClient.Login
                 {                    
                     MemberCode loginedMemberCode;
                     isJyy = RightServices.CheckLogin(selectUnitID, userID, passWord,out loginedMemberCode, out errMsg);
-                    if (loginedMemberCode.SFTZ == "Y" && loginedMemberCode.SFSC == "N")
+                    if (loginedMemberCode?.SFTZ == "Y" && loginedMemberCode.SFSC == "N")
                     {
                         msgType = 0;
                         return isJyy = false;
                     }
-                    if (loginedMemberCode.SFSC == "Y" && loginedMemberCode.SFTZ == "N")
+                    if (loginedMemberCode?.SFSC == "Y" && loginedMemberCode.SFTZ == "N")
                     {
                         msgType = 1;
                         return isJyy = false;
                     }
-                    if (loginedMemberCode.SFTZ == "Y" && loginedMemberCode.SFSC == "Y")
+                    if (loginedMemberCode?.SFTZ == "Y" && loginedMemberCode.SFSC == "Y")
                     {
                         msgType = 3;
                         return isJyy = false;
@@ -959,8 +959,8 @@ namespace SmartClient.Login
             if (!File.Exists(path))
                 return null;       
 
-            stream = File.OpenRead(path);
-            return RenleRix.Common.FileHelper.StreamConvert.ConvertStreamToBytes(stream);
+            using (stream = File.OpenRead(path))
+                return RenleRix.Common.FileHelper.StreamConvert.ConvertStreamToBytes(stream);
 
         }
 
@@ -1028,6 +1028,8 @@ namespace SmartClient.Login
             else
                 ModuleBaseUserControl.ShowWarning(this, string.Format("读取权限信息配置文件失败，请联系系统管理员。"), "警告");
             UserInfo = i;
+            if (!string.IsNullOrEmpty(errMsg))
+                return false;
             //如果是第一次登录操作
 
             if (supperAdmin == null||string.IsNullOrEmpty(supperAdmin.PSWD))
@@ -1268,7 +1270,7 @@ namespace SmartClient.Login
                 if (OrgServices != null)
                 {
                     MemberFeaturesDeploy configmodel = OrgServices.GetBaseConfig(userInfo.UnitID, userInfo.UserID, userInfo.UnitID,out errMsg);
-                    if (configmodel != null)
+                    if (configmodel != null && !string.IsNullOrEmpty(configmodel.PZXX))
                     {
                         string pzxx = configmodel.PZXX;
                         if (!string.IsNullOrEmpty(pzxx))
@@ -1459,7 +1461,7 @@ namespace SmartClient.Login
         private void LoginForm_FormClosing(object sender, FormClosingEventArgs e)
         {
 
-            if (e.CloseReason == CloseReason.None)
+            if (e.CloseReason == CloseReason.None && base.DialogResult == DialogResult.OK)
             {
                 if (SplashScreenManager.Default == null
                 || !SplashScreenManager.Default.IsSplashFormVisible)

@@ -243,7 +243,7 @@ namespace BaseCommonElements
 
         public static BaseUserConfig Instance
         {
-            get { return _instance ?? (_instance = new BaseUserConfig()); }
+            get { return _instance; }
             set { _instance = value; }
         }
 

@@ -34,16 +34,13 @@ namespace RenleRix.RightManage.ICInterface
         }
 
         /// <summary>True when the unit's member with that login name has that password digest. The
-        /// member comes back whenever the name is known (an empty one when it is not).</summary>
+        /// member comes back whenever the name is known (none when it is not).</summary>
         public bool CheckLogin(string dwbm, string dlbm, string kl, out MemberCode member, out string errMsg)
         {
             errMsg = "";
             member = Find(Data, p => (string)p["DWBM"] == dwbm && string.Equals((string)p["DLBM"], dlbm, StringComparison.OrdinalIgnoreCase));
             if (member == null)
-            {
-                member = new MemberCode();
                 return false;
-            }
             return !string.IsNullOrEmpty(kl) && member.KL == kl;
         }
 
@@ -121,7 +118,7 @@ namespace RenleRix.RightManage.ICInterface
             MemberCode found;
             string err;
             bool ok = prx.CheckLogin(dwbm, dlbm, kl, out found, out err);
-            member = found.DLBM == null ? null : found;
+            member = found;
             if (member == null) message = "用户不存在";
             return ok;
         }

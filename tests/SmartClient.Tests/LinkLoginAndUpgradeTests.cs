@@ -60,6 +60,22 @@ namespace SmartClient.Tests
         }
 
         [Fact]
+        public void A_lone_link_starts_the_program_and_logs_in_by_itself()
+        {
+            Environment.SetEnvironmentVariable("MENU_CLICKS", "Exit");
+            try
+            {
+                App.Run run = App.Start(App.FreshCopy(), "Yes", string.Format(Link, "T-AUTO-0001", "01"));
+
+                Assert.Equal(new[] { "您确定要退出系统吗？" }, run.Boxes);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MENU_CLICKS", null);
+            }
+        }
+
+        [Fact]
         public void A_newer_server_version_records_the_publish_date_and_starts_the_updater()
         {
             File.WriteAllText(ServerUpdateConfig, _serverUpdateConfig.Replace("1.0.0.0", "1.2.0.0").Replace("2026-01-01", "2026-12-01"));

@@ -78,6 +78,17 @@ namespace SmartClient.Tests
         }
 
         [Fact]
+        public void A_member_whose_settings_record_is_empty_gets_new_settings()
+        {
+            using (var ui = new Ui())
+            {
+                ui.Do<LoginForm>(f => Ui.Login(f, "100100", "zhouba", "123456"));
+                LogIn(ui);
+            }
+            Assert.NotNull(BaseUserConfig.Instance);
+        }
+
+        [Fact]
         public void The_next_login_window_shows_the_last_user_and_only_that_unit_until_the_box_is_clicked()
         {
             using (var ui = new Ui())
@@ -118,6 +129,7 @@ namespace SmartClient.Tests
 
         [Theory]
         [InlineData("zhangsan", "654321", "用户名或密码错误，请重新输入！")]
+        [InlineData("nobody", "123456", "用户名或密码错误，请重新输入！")] // the server hands back no member
         [InlineData("lisi", "123456", "用户名已经被停职")]
         [InlineData("wangwu", "123456", "用户名已经被删除")]
         [InlineData("zhaoliu", "123456", "用户名已经被删除和停职")]

@@ -94,16 +94,21 @@ namespace SmartClient.Tests
         {
             File.WriteAllText(Servers, _servers.Replace("127.0.0.1:18090", ""));
             Assert.Null(LogInAndGetPluginService().GetConfig("CaseCardPlugin"));
+
+            // a parent unit that has no row
+            File.WriteAllText(Servers, _servers.Replace("127.0.0.1:18090", "127.0.0.1:" + _port).Replace("\"FDWBM\": \"100000\"", "\"FDWBM\": \"100099\""));
+            Assert.Null(LogInAndGetPluginService().GetConfig("NoSuchPlugin"));
         }
 
         [Fact]
-        public void WebApiRequest_posts_to_the_api_and_returns_a_failure_as_text()
+        public void WebApiRequest_posts_to_the_api_and_throws_a_failure()
         {
             WebApiRequest.ServerURL = "127.0.0.1";
             WebApiRequest.ServerPort = _port;
 
             Assert.Contains("\"SIGN\":true", WebApiRequest.PostRequest("{\"cjbh\":\"CaseCardPlugin\",\"dw\":\"100000\"}", "api/API/GetDeploy"));
-            Assert.Contains("404", WebApiRequest.PostRequest("{}", "api/API/NoSuchRoute"));
+            Assert.Contains("404", Assert.Throws<WebException>(() => WebApiRequest.PostRequest("{}", "api/API/NoSuchRoute")).Message);
+            Assert.Contains("404", Assert.Throws<WebException>(() => WebApiRequest.GetRequest("api/API/NoSuchRoute")).Message);
         }
 
         public interface ITestView { }

@@ -76,7 +76,7 @@ namespace SmartClient.Tests
         }
 
         [Fact]
-        public void A_form_that_cancels_its_closing_stops_the_exit()
+        public void A_form_that_cancels_its_closing_stops_the_exit_and_the_restart()
         {
             // Mono's Application.Exit keeps only the last open form's answer (and closes the forms before
             // it), so the wait window is made before the form that refuses to close.
@@ -90,6 +90,9 @@ namespace SmartClient.Tests
 
             Assert.False(ShellCommands.executeExitCommand);
             Assert.Null(SplashFormGroup.Instance.Caption);
+
+            Execute("Restart", ui => ui.Answers.Enqueue(DialogResult.Yes));
+            Assert.Empty(ShellEndingTests.NewCopies(App.Bin));
             Assert.False(editor.IsDisposed);
             editor.Dispose();
         }
@@ -192,7 +195,7 @@ namespace SmartClient.Tests
         /// <summary>The command lines of the copies of dir's SmartClient.exe that run now; they and the other
         /// programs of dir are killed.
         /// (Under BoxCloser the arguments passed on start with BoxCloser's own.)</summary>
-        private static List<string> NewCopies(string dir)
+        internal static List<string> NewCopies(string dir)
         {
             var copies = new List<string>();
             for (int i = 0; i < 50 && copies.Count == 0; i++)

@@ -43,7 +43,7 @@ namespace SmartClient.Tests
         }
 
         [Fact]
-        public void StartDossierMaker_starts_the_registered_program_with_the_encrypted_address()
+        public void StartDossierMaker_starts_the_registered_program_with_the_encrypted_address_and_case()
         {
             string dir = Path.Combine(Path.GetTempPath(), "maker-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -74,7 +74,7 @@ namespace SmartClient.Tests
             string calls = Path.Combine(dir, "UpdaterCalls.txt");
             for (int i = 0; i < 100 && !File.Exists(calls); i++) System.Threading.Thread.Sleep(100);
             string hex = File.ReadAllText(calls).Trim().Split(' ')[1];
-            Assert.EndsWith("@", Decrypt(hex, "ENCRYPTION_KEY_PLACEHOLDER"));
+            Assert.EndsWith("@示例检刑诉受[2026]1号@100100", Decrypt(hex, "ENCRYPTION_KEY_PLACEHOLDER"));
         }
 
         private static string Decrypt(string hex, string key)
@@ -173,6 +173,7 @@ namespace SmartClient.Tests
             File.WriteAllText(Path.Combine(dir, "TEMP", "案件1", "文书", "1.doc"), "doc");
             Directory.CreateDirectory(Path.Combine(stored, "案件2"));
             File.WriteAllText(Path.Combine(stored, "案件2", "2.doc"), "doc");
+            File.WriteAllText(Path.Combine(stored, "3.doc"), "doc");
             Directory.CreateDirectory(Path.Combine(dir, "Config"));
             File.WriteAllText(Path.Combine(dir, "Config", "LocalConfig.xml"), "<LocalConfig><TempFolderLocation>" + stored + "</TempFolderLocation></LocalConfig>");
 
@@ -180,16 +181,17 @@ namespace SmartClient.Tests
 
             Assert.Equal("doc", File.ReadAllText(Path.Combine(backup, "案件1", "文书", "1.doc")));
             Assert.Equal("doc", File.ReadAllText(Path.Combine(backup, "案件2", "2.doc")));
+            Assert.Equal("doc", File.ReadAllText(Path.Combine(backup, "3.doc")));
             Assert.False(Directory.Exists(Path.Combine(dir, "TEMP")));
             Assert.False(Directory.Exists(stored));
             Assert.Contains(backup, File.ReadAllText(Path.Combine(dir, "Config", "LocalConfig.xml")));
 
             Directory.CreateDirectory(Path.Combine(dir, "TEMP", "案件3"));
-            File.WriteAllText(Path.Combine(dir, "TEMP", "loose.txt"), "stays");
+            File.WriteAllText(Path.Combine(dir, "TEMP", "loose.txt"), "moved");
             Directory.Delete(backup, true);
             StartWithoutIce(dir);
             Assert.True(Directory.Exists(Path.Combine(backup, "案件3")));
-            Assert.False(File.Exists(Path.Combine(backup, "loose.txt")));
+            Assert.Equal("moved", File.ReadAllText(Path.Combine(backup, "loose.txt")));
         }
 
         [Theory]
