@@ -103,27 +103,17 @@ namespace SmartClient.CustomCABServices
             
             string resultInfo = string.Empty;
 
-            try
+            // A failure (no answer, a time-out or an error status) is thrown to the caller.
+            using (Stream stream = WebReq.GetRequestStream())
             {
-                using (Stream stream = WebReq.GetRequestStream())
-                {
-                    stream.Write(postByte, 0, postByte.Length);
-                }
-                // 保存了来自Internet资源的响应。
-                using (HttpWebResponse WebResp = (HttpWebResponse)WebReq.GetResponse())
-                {
-                    StreamReader readerStream = new StreamReader(WebResp.GetResponseStream(), Encoding.UTF8);
-                    resultInfo = readerStream.ReadToEnd();
+                stream.Write(postByte, 0, postByte.Length);
+            }
+            // 保存了来自Internet资源的响应。
+            using (HttpWebResponse WebResp = (HttpWebResponse)WebReq.GetResponse())
+            {
+                StreamReader readerStream = new StreamReader(WebResp.GetResponseStream(), Encoding.UTF8);
+                resultInfo = readerStream.ReadToEnd();
 
-                }
-            }
-            catch (WebException webEx)
-            {
-                throw;
-            }
-            catch (Exception ex)
-            {
-                throw;
             }
 
             return resultInfo;
@@ -175,14 +165,6 @@ namespace SmartClient.CustomCABServices
                         resultInfo = reader.ReadToEnd();
                     }
                 }
-            }
-            catch (WebException webEx)
-            {
-                throw;
-            }
-            catch (Exception ex)
-            {
-                throw;
             }
             finally
             {

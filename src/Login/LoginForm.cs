@@ -1273,13 +1273,10 @@ namespace SmartClient.Login
                     if (configmodel != null && !string.IsNullOrEmpty(configmodel.PZXX))
                     {
                         string pzxx = configmodel.PZXX;
-                        if (!string.IsNullOrEmpty(pzxx))
-                        {
-                            MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(pzxx));
-                            SubBaseUserConfig sfb = SerializerCreator.CreateSerializer(SerializeType.XmlSerialize).DeserializeObject<SubBaseUserConfig>(memoryStream);
-                            BaseUserConfig.Instance = sfb;
-                            SubBaseUserConfig uc = (SubBaseUserConfig)BaseUserConfig.Instance;
-                        }
+                        MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(pzxx));
+                        SubBaseUserConfig sfb = SerializerCreator.CreateSerializer(SerializeType.XmlSerialize).DeserializeObject<SubBaseUserConfig>(memoryStream);
+                        BaseUserConfig.Instance = sfb;
+                        SubBaseUserConfig uc = (SubBaseUserConfig)BaseUserConfig.Instance;
                     }
                     else
                     {
