@@ -443,7 +443,7 @@ namespace SmartClient
 
             if (e.ExceptionObject is RenleRix.IceClientCore.LostConnectionException)
             {
-                SCFBaseLib.Services.InternalLogService.Log.Fatal(msg, ext as RenleRix.IceClientCore.LostConnectionException);
+                SCFBaseLib.Services.InternalLogService.Log.Fatal(msg, ext);
 
                 SCFBaseLib.ModuleBaseUserControl.ShowError("与服务器链接会话断开，重新启动系统...");
 

@@ -69,8 +69,7 @@ namespace SmartClient
                 ermsg = "卷宗服务连接失败";
                 return;
             }
-            string beianh = string.Empty;
-            beianh = "示例院起诉受[2000]00000000000号";
+            string beianh = "示例院起诉受[2000]00000000000号";
 
             string fadian = string.Empty;
                         

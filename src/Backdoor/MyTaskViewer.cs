@@ -50,7 +50,7 @@ namespace SmartClient.Backdoor
                 string bmsah = SharedVariable.Get("BMSAH");
                 // The payload is "BMSAH;DWBM", e.g. "A1;B2"; subscribers rely on this order and
                 // separator.
-                RootWorkItem.EventTopics["EventConst://TaskManage/AutoOpenCaseCard|自动打开案卡"].Fire((string.Format("{0};{1}", bmsah, dwbm)), null, RootWorkItem, PublicationScope.Global);
+                RootWorkItem.EventTopics["EventConst://TaskManage/AutoOpenCaseCard|自动打开案卡"].Fire(string.Format("{0};{1}", bmsah, dwbm), null, RootWorkItem, PublicationScope.Global);
             }
             catch (Exception)
             {

@@ -80,7 +80,6 @@ namespace SmartClient.CustomCABServices
                         File.WriteAllBytes(AppUpdateProgressPath, Resources.AppUpdateProgress);
                         Process UpdateProcess = new System.Diagnostics.Process();
                         UpdateProcess.StartInfo.FileName = AppUpdateProgressPath;
-                        string clientName = string.Format("{0}{1}{2}", InternalAppContext.userInfo.UnitID, "smartclient", unitUrl);
                         UpdateProcess.StartInfo.Arguments = string.Format("{0} {1}{2}", InternalAppContext.userInfo.UnitID, "smartclient", unitUrl);
                         UpdateProcess.Start();
                         UpdateProcess.WaitForExit();

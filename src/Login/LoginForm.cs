@@ -613,7 +613,7 @@ namespace SmartClient.Login
                         List<KeyValueItem> list = serializer.DeserializeObject<List<KeyValueItem>>(ms);
                         if (list != null && list.Count > 0)
                             if (list.Any(p => p.Key == "IsOpenDefaultFunc"))
-                                ischeck = list.Find(p => p.Key == "IsOpenDefaultFunc").Value.ToString() == "1" ? true : false;
+                                ischeck = list.Find(p => p.Key == "IsOpenDefaultFunc").Value.ToString() == "1";
 
                     }
                 }
@@ -1018,7 +1018,6 @@ namespace SmartClient.Login
             i.LoginID = userID;
             i.UnitID = UnitID;
             i.UserName = userID;
-            bool a = false;
             errMsg = null;
             SupperAdmin supperAdmin = RightServices.GetSupperAdmin(UnitID, out errMsg);
 
@@ -1198,7 +1197,7 @@ namespace SmartClient.Login
                     startinfo.FileName = AppUpdaterpath;
                     //启动参数
                     startinfo.Arguments = string.Format("SmartClient {0} {1}", current_v, new_v);
-                    Process p = Process.Start(startinfo);
+                    Process.Start(startinfo);
 
 
                 }
@@ -1247,7 +1246,7 @@ namespace SmartClient.Login
                     if (process.ProcessName == "AppUpdater")
                     {
                         isopen = true;
-                        formHander = (nint)process.MainWindowHandle;
+                        formHander = process.MainWindowHandle;
                         break;
                     }
                 }
@@ -1276,7 +1275,6 @@ namespace SmartClient.Login
                         MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(pzxx));
                         SubBaseUserConfig sfb = SerializerCreator.CreateSerializer(SerializeType.XmlSerialize).DeserializeObject<SubBaseUserConfig>(memoryStream);
                         BaseUserConfig.Instance = sfb;
-                        SubBaseUserConfig uc = (SubBaseUserConfig)BaseUserConfig.Instance;
                     }
                     else
                     {
