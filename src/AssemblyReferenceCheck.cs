@@ -96,7 +96,7 @@ namespace SmartClient
             }
         }
 
-        static List<treenode> _tmp = new List<treenode>();
+        static List<treenode> _nodes = new List<treenode>();
         public static void loadAssemblies1()
         {
             lock (_mutex)
@@ -110,7 +110,7 @@ namespace SmartClient
                     foreach (Assembly ass in rootAssArray)
                     {
                         _loadedAssemblies[ass.FullName] = ass;
-                        _tmp.Add(new treenode() { Name = ass.FullName });
+                        _nodes.Add(new treenode() { Name = ass.FullName });
                     }
 
                     foreach (Assembly ass in rootAssArray)
@@ -126,7 +126,7 @@ namespace SmartClient
         {
             // SingleOrDefault throws if two nodes share this name. It is null only if the assembly
             // was never added to the list, and then adding to Refs fails.
-            treenode pnode = _tmp.SingleOrDefault(p => p.Name == a.FullName);
+            treenode pnode = _nodes.SingleOrDefault(p => p.Name == a.FullName);
             AssemblyName[] refAssemblies = a.GetReferencedAssemblies();
             foreach (AssemblyName an in refAssemblies)
             {
@@ -134,7 +134,7 @@ namespace SmartClient
                 pnode.Refs.Add(tt);
                 // A name already in the list is not added again. The reverse chain is built into
                 // sb, but sb is never written out.
-                if (_tmp.Any(p => p.Name == tt.Name))
+                if (_nodes.Any(p => p.Name == tt.Name))
                 {
                     StringBuilder sb = new StringBuilder();
                     treenode t = tt.Parent;
@@ -147,7 +147,7 @@ namespace SmartClient
                     }
                 }
                 else
-                    _tmp.Add(tt);
+                    _nodes.Add(tt);
                 // Checked by the requested reference name; the table holds both the requested and
                 // the loaded FullName, and a redirected version gets a node under its loaded name.
                 if (!_loadedAssemblies.Contains(an.FullName))
@@ -156,8 +156,8 @@ namespace SmartClient
                     {
                         Assembly ass = Assembly.Load(an);
                         _loadedAssemblies[an.FullName] = ass;
-                        if (!_tmp.Any(p => p.Name == ass.FullName))
-                            _tmp.Add(new treenode() { Name = ass.FullName, Parent = pnode });
+                        if (!_nodes.Any(p => p.Name == ass.FullName))
+                            _nodes.Add(new treenode() { Name = ass.FullName, Parent = pnode });
                         _loadedAssemblies[ass.FullName] = ass;
                         loadReferencedAssemblies(ass);
                     }

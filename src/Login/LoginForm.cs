@@ -974,15 +974,15 @@ namespace SmartClient.Login
             {
                 return "";
             }
-            string unitId = string.Empty;
+            string unitName = string.Empty;
 
             
             List<object> list = cmbBoxTreeList.DataProvider.Value as List<object>;
             if (list.Count > 0)
-                unitId = (list[0] as OrgTreeObj).NodeText;
+                unitName = (list[0] as OrgTreeObj).NodeText;
       
 
-            return unitId;
+            return unitName;
         }
 
 
@@ -992,9 +992,9 @@ namespace SmartClient.Login
         private void UpdateLastLogin(LastUser lastUser)
         {
             string LastLoginPath = Path.Combine(System.Windows.Forms.Application.StartupPath, "Custom", "LastUser.xml");
-            string LastLoginFile = Path.GetDirectoryName(LastLoginPath);
-            if (!Directory.Exists(LastLoginFile))
-                Directory.CreateDirectory(LastLoginFile);
+            string LastLoginFolder = Path.GetDirectoryName(LastLoginPath);
+            if (!Directory.Exists(LastLoginFolder))
+                Directory.CreateDirectory(LastLoginFolder);
             try
             {
                 SerializerCreator.CreateSerializer(SerializeType.XmlSerialize).SerializeObject <LastUser>(lastUser, LastLoginPath);
@@ -1013,20 +1013,20 @@ namespace SmartClient.Login
         /// <param name="passWord"></param>
         private bool SupperAdminLogin(string UnitID, string userID, string passWord, out string errMsg)
         {
-            MemberCode i = new MemberCode();
-            i.DWBM = UnitID;
-            i.LoginID = userID;
-            i.UnitID = UnitID;
-            i.UserName = userID;
+            MemberCode member = new MemberCode();
+            member.DWBM = UnitID;
+            member.LoginID = userID;
+            member.UnitID = UnitID;
+            member.UserName = userID;
             errMsg = null;
             SupperAdmin supperAdmin = RightServices.GetSupperAdmin(UnitID, out errMsg);
 
             byte[] modulesArray = ConfigServices.GetConfigurationContent(AdminstratorModuleConfig);
             if (modulesArray != null)
-                i.MoudleList = SetDefaultAuthor(modulesArray);
+                member.MoudleList = SetDefaultAuthor(modulesArray);
             else
                 ModuleBaseUserControl.ShowWarning(this, string.Format("读取权限信息配置文件失败，请联系系统管理员。"), "警告");
-            UserInfo = i;
+            UserInfo = member;
             if (!string.IsNullOrEmpty(errMsg))
                 return false;
             //如果是第一次登录操作
